@@ -1,0 +1,12 @@
+using VPBase.Auth.Contract.Models;
+
+namespace LanviTro.Auth.Client.Web.Services
+{
+    /// <summary>
+    /// Adds one report send-info record.
+    /// </summary>
+    public interface IReportSendInfoAddData
+    {
+        void Add(ReportSendInfoAddParams reportSendInfoAddParams);
+    }
+}
