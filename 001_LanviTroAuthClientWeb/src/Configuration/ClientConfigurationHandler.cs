@@ -132,6 +132,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
             _logger = null;
             _dateTimeProvider = null;
             _fileHandler = null;
+            _clientHelper = null;
             _activeAppConfigDefinition = null;
             _activeActivityTypes = null;
             _activeRoleTypes = null;
@@ -165,6 +166,9 @@ namespace LanviTro.Auth.Client.Web.Configuration
             _codeRepoInfoBranchName = null;
             _codeRepoInfoRepoUrl = null;
             _codeRepoInfoBuildDate = null;
+            _codeRepoBuildUser = null;
+            _codeRepoTag = null;
+            _codeRepoLastCommitMessage = null;
 
             _loggingEndpointUrl = null;
             _loggingAppName = null;
@@ -174,10 +178,10 @@ namespace LanviTro.Auth.Client.Web.Configuration
             _loggingClientName = null;
             _loggingClientSecurityKey = null;
 
-            _maintenanceSettingsValid = null;
-            _maintenanceDomain = null;
-            _maintenanceClientName = null;
-            _maintenanceClientSecurityKey = null;
+            _healthSettingsValid = null;
+            _healthDomain = null;
+            _healthClientName = null;
+            _healthClientSecurityKey = null;
 
             _newsSettingsValid = null;
             _newsDomain = null;

@@ -7,7 +7,6 @@ using PelveTix.Auth.Client.Code.Services;
 using PelveTix.Auth.Client.Models;
 using PelveTix.Auth.Client.Models.ReportInfos;
 using PelveTix.Auth.Client.Types;
-using PelveTix.Auth.Client.Types.OperationPortals;
 using LanviTro.Auth.Client.Web.Code.Security.Auth4;
 using LanviTro.Auth.Client.Web.Configuration;
 using LanviTro.Auth.Shared.SharedImplementations.AuthContract;

@@ -1,5 +1,3 @@
-using VPBase.Auth.Contract.Models;
-
 namespace LanviTro.Auth.Client.Web.Services
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using PelveTix.Auth.Client.Models.ClientLogging;
-
 namespace LanviTro.Auth.Client.Web.Code.Logging
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VPBase.Auth.Client.Models.Logging;
 using LanviTro.Auth.Client.Web.Code.Logging.VPLogs.Models;
 
 namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using VPBase.Auth.Client.Models.Logging;
+using PelveTix.Auth.Client.Models.Logging;
 using LanviTro.Auth.Client.Web.Code.Logging.VPLogs.Models;
 
 namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs
@@ -148,9 +148,7 @@ namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs
         }
 
         public void LogCustomer(LogItemType logType, string message, string userId, string customerId, string customerName, Exception exception = null) {
-            // This passes the Vendor entity type, so customer entries carry the same ENTITYTYPE as
-            // vendor entries.
-            var logParams = GetEntityParams(message, userId, customerId, LoggingMessageEntityType.Vendor, customerName);
+            var logParams = GetEntityParams(message, userId, customerId, LoggingMessageEntityType.Customer, customerName);
             Log(logType, logParams, exception);
         }
 

@@ -323,7 +323,7 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
         }
         public static RestClientHealthService CreateRestClientHealthService()
         {
-            if (ClientConfigurationHandler.GetMaintenanceSettingsValid())
+            if (ClientConfigurationHandler.GetHealthSettingsValid())
             {
                 return new RestClientHealthService(new HealthSettingsConnection()
                 {

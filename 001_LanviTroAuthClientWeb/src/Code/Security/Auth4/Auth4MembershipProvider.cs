@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Configuration.Provider;
 using System.Linq;
 using System.Web.Security;
-using VPBase.Auth.Client.Code.ApiClients;
-using VPBase.Auth.Contract.ConfigEntities.Applications;
-using VPBase.Auth.Contract.Models;
+using PelveTix.Auth.Client.Code.ApiClients;
+using PelveTix.Auth.Contract.ConfigEntities.Applications;
+using PelveTix.Auth.Contract.Models;
 using LanviTro.Auth.Client.Web.Code.Security.Auth4.Models;
 using LanviTro.Auth.Client.Web.Configuration;
 

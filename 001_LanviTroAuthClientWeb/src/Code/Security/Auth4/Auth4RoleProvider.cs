@@ -4,12 +4,7 @@ using PelveTix.Auth.Client.Code.ApiClients;
 using LanviTro.Auth.Client.Web.Configuration;
 using System.Linq;
 using System.Web.Security;
-using PelveTix.Auth.Client.Code.Exceptions;
 using PelveTix.Auth.Contract.Models;
-using PelveTix.Auth.Contract.Models.ListFilterAndSort;
-using PelveTix.Auth.Client.Code.ApiClients.Attributes;
-using PelveTix.Auth.Client.Code.ApiClients.Models;
-using PelveTix.Auth.Client.Models;
 using PelveTix.Auth.Contract.Models.SyncParams;
 
 namespace LanviTro.Auth.Client.Web.Code.Security.Auth4

@@ -1,4 +1,4 @@
-using VPBase.Auth.Client.Models.Logging;
+using PelveTix.Auth.Client.Models.Logging;
 
 namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs.Models
 {
