@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using LanviTro.Auth.Client.Web.Code.Security.Auth4;
 using LanviTro.Auth.Client.Web.Code.Security.Auth4.Models;
 using LanviTro.Auth.Client.Web.Configuration;
@@ -48,7 +49,7 @@ namespace LanviTro.Auth.Tests
                 DisplayName = userName + " display",
                 Detail = new AuthUserDetailModel { FirstName = userName + " first", LastName = userName + " last" },
                 Accounts = { new AuthAccountModel { AccountId = "acc-" + userId, Username = userName, Password = password, UserClaims = { new AuthClaimModel { Type = "tid", Value = tenantId } } } },
-                Roles = { new AuthRoleModel { RoleId = roleId, Name = roleId.Substring(roleId.LastIndexOf('_') + 1) == "admin" ? "Admin" : "Reader" } }
+                Roles = { new AuthRoleModel { RoleId = roleId, Name = Application().Roles.Single(x => x.RoleId == roleId).Name } }
             };
         }
 
