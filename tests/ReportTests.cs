@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using LanviTro.Auth.Client.Web.Code.Security.Auth4;
 using LanviTro.Auth.Client.Web.Configuration;
 using LanviTro.Auth.Client.Web.Services;
@@ -21,6 +23,7 @@ namespace LanviTro.Auth.Tests
                 new[] { "ReportSystemInfoSettingsValid", "true" }, new[] { "ReportSystemInfoDomain", domain },
                 new[] { "ReportSystemInfoClientName", "crm" }, new[] { "ReportSystemInfoClientSecurityKey", "key" },
                 new[] { "ReportSystemInfoUserApiKey", "api" }, new[] { "ReportSystemInfoInterval", "60" },
+                new[] { "ReportSystemInfoEncryptionKey", "report-key" },
                 new[] { "ApplicationId", "c1_crm_app_main" }, new[] { "Environment", "prod" }, new[] { "Domain", "crm.example.org" },
                 new[] { "AuthTenantId", TestSetup.TenantId }
             })
@@ -53,7 +56,13 @@ namespace LanviTro.Auth.Tests
             Assert.Equal("4", Section(result, "PelveTixProductInfos")["EnvironmentModeFlag"]);
             var appSetting = Section(result, "AppSettingInfos")["SampleSetting"];
             Assert.NotEqual("sample-value", appSetting);
-            Assert.True(Convert.FromBase64String(appSetting).Length >= 32);
+            var encrypted = Convert.FromBase64String(appSetting);
+            using (var aes = Aes.Create())
+            {
+                aes.Key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("report-key"));
+                aes.IV = encrypted.Take(16).ToArray();
+                Assert.Equal("sample-value", Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(encrypted, 16, encrypted.Length - 16)));
+            }
             Assert.DoesNotContain("db.local", Section(result, "ConnectionStringInfos")["MainDb"]);
             var dependency = result.ReportSystemInfoContract.DependencyInfo.DependencyInfoItems.Single(x => x.Name == "MainDb");
             Assert.Equal(new[] { "db.local", "Crm", "c1_crm_app_main" }, new[] { dependency.Server, dependency.Database, dependency.ApplicationId });
@@ -115,6 +124,11 @@ namespace LanviTro.Auth.Tests
             ClientConfigurationHandler.SetInternalSettingValue("ReportSystemInfoInterval", "hourly");
             error = Assert.Throws<Exception>(() => ClientReportSendInfoService.SendInfo(new ReportSendInfoParams()));
             Assert.StartsWith("ReportSystemInfoInterval in .config is not a number!", error.Message);
+
+            UseReportSettings(ClientCommunicationType.Test);
+            ClientConfigurationHandler.SetInternalSettingValue("ReportSystemInfoEncryptionKey", "");
+            error = Assert.Throws<Exception>(() => ClientReportSendInfoService.SendInfo(new ReportSendInfoParams()));
+            Assert.StartsWith("ReportSystemInfoEncryptionKey in .config is empty/missing!", error.Message);
         }
 
         [Theory]

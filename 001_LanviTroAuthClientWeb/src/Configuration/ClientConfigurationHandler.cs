@@ -57,6 +57,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
         public const String SettingsKey_ReportSystemInfoUserApiKey = "ReportSystemInfoUserApiKey";
         public const String SettingsKey_ReportSystemInfoInterval = "ReportSystemInfoInterval";
         public const String SettingsKey_ReportSystemInfoAdditionalDomain = "ReportSystemInfoAdditionalDomain";
+        public const String SettingsKey_ReportSystemInfoEncryptionKey = "ReportSystemInfoEncryptionKey";
 
         //
         // Maintenance
@@ -152,6 +153,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
             _reportSystemInfoUserApiKey = null;
             _reportSystemInfoIntervalInSeconds = null;
             _reportSystemInfoAdditionalDomain = null;
+            _reportSystemInfoEncryptionKey = null;
 
             _maintenanceSettingsValid = null;
             _maintenanceDomain = null;
@@ -1161,6 +1163,19 @@ namespace LanviTro.Auth.Client.Web.Configuration
         }
 
         /// <summary>
+        /// Get the key that the app settings and connection strings in the report are encrypted with
+        /// </summary>
+        /// <returns></returns>
+        public static String GetReportSystemInfoEncryptionKey()
+        {
+            if (_reportSystemInfoEncryptionKey == null)
+            {
+                _reportSystemInfoEncryptionKey = GetSetting(SettingsKey_ReportSystemInfoEncryptionKey);
+            }
+            return _reportSystemInfoEncryptionKey;
+        }
+
+        /// <summary>
         /// Validate report info settings when valid setting is "true"
         /// </summary>
         private static void ValidateReportInfoSettingsWhenValid()
@@ -1197,6 +1212,12 @@ namespace LanviTro.Auth.Client.Web.Configuration
             if (String.IsNullOrEmpty(userApiKey))
             {
                 CreateMissingSettingError(SettingsKey_ReportSystemInfoUserApiKey, eof);
+            }
+
+            // Encryption key
+            if (String.IsNullOrEmpty(ClientConfigurationHandler.GetReportSystemInfoEncryptionKey()))
+            {
+                CreateMissingSettingError(SettingsKey_ReportSystemInfoEncryptionKey, eof);
             }
 
             // Report system info interval in seconds
@@ -2357,6 +2378,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
         static String _reportSystemInfoUserApiKey = null;
         static int? _reportSystemInfoIntervalInSeconds = null;
         static String _reportSystemInfoAdditionalDomain = null;
+        static String _reportSystemInfoEncryptionKey = null;
 
         //
         // Service - Maintenance

@@ -502,7 +502,7 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
             get
             {
                 var retVal = new AuthContractCryptionHandler();
-                retVal.AddUsingKey("YOUR_ENCRYPTION_KEY");
+                retVal.AddUsingKey(ClientConfigurationHandler.GetReportSystemInfoEncryptionKey());
                 return retVal;
             }
         }
