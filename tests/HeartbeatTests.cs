@@ -18,7 +18,6 @@ namespace LanviTro.Auth.Tests
         {
             TestSetup.Reset();
             ClientConfigurationHandler.SetClientCommunicationType(type);
-            ClientConfigurationHandler.SetReportSystemInfoSettingsValid(true);
             ClientConfigurationHandler.SetLoggingEndPointUrl(endpointUrl);
             ClientConfigurationHandler.SetLoggingApplicationName("Crm");
             ClientConfigurationHandler.SetApplicationId("c1_crm_app_main");

@@ -289,7 +289,7 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
         }
         public static RestClientLoggingService CreateRestClientLoggingService()
         {
-            if (ClientConfigurationHandler.GetReportSystemInfoSettingsValid())
+            if (!String.IsNullOrEmpty(ClientConfigurationHandler.GetLoggingEndPointUrl()))
             {
                 return new RestClientLoggingService(new LoggingSettingsConnection()
                 {
