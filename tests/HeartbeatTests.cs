@@ -50,6 +50,14 @@ namespace LanviTro.Auth.Tests
                 }
                 Assert.Contains("HearbeatQueue no more items in queue!", File.ReadAllText(client.DebugLogFilePath));
                 File.Delete(client.DebugLogFilePath);
+
+                // A debug log that can't be written stops neither this worker nor the next one.
+                client.DebugLogFilePath = Path.GetTempPath();
+                client.Heartbeat("first");
+                Assert.True(listener.WaitFor(2));
+                Thread.Sleep(500);
+                client.Heartbeat("second");
+                Assert.True(listener.WaitFor(3));
             }
         }
 

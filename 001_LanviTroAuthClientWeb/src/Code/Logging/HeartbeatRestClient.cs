@@ -144,19 +144,26 @@ namespace LanviTro.Auth.Client.Web.Code.Logging
             {
                 lock (DebugLogHeartbeatLock)
                 {
-                    // Opens in append mode, so the file grows without limit across restarts.
-                    using (StreamWriter streamWriter = new StreamWriter(DebugLogFilePath, true))
+                    try
                     {
-                        var datetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
+                        // Opens in append mode, so the file grows without limit across restarts.
+                        using (StreamWriter streamWriter = new StreamWriter(DebugLogFilePath, true))
+                        {
+                            var datetime = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
 
-                        if (ex != null)
-                        {
-                            streamWriter.WriteLine("{0} - {1} - {2}", datetime, message, ex);
+                            if (ex != null)
+                            {
+                                streamWriter.WriteLine("{0} - {1} - {2}", datetime, message, ex);
+                            }
+                            else
+                            {
+                                streamWriter.WriteLine("{0} - {1}", datetime, message);
+                            }
                         }
-                        else
-                        {
-                            streamWriter.WriteLine("{0} - {1}", datetime, message);
-                        }
+                    }
+                    catch (Exception)
+                    {
+                        //lets do nothing in case of exceptions - the queue calls this from its own catch
                     }
                 }
             }
