@@ -154,6 +154,9 @@ namespace LanviTro.Auth.Tests
             Assert.All(users, x => Assert.Equal(TestSetup.TenantId, x.TenantId));
             Assert.Equal("Admin", users[0].UserRoles.Single().Name);
             Assert.Contains(logger.LogItems, x => x.StartsWith("ERROR: Failed to add user: bob"));
+            Assert.Equal(3, total);
+            Assert.Equal(new[] { "user_u3" }, provider.GetAllUsers(1, 2, out total).Cast<Auth4MembershipUser>().Select(x => x.UserName));
+            Assert.Equal(3, total);
 
             Service.Users.Clear();
             Assert.Equal(3, provider.GetAllUsers(0, 10, out total).Count);

@@ -68,7 +68,8 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
 
         /// <summary>
         /// Results are cached per page index and page size pair. The tenant's active users are only
-        /// fetched and mapped when the cache has no entry for that pair.
+        /// fetched and mapped when the cache has no entry for that pair; the requested page is then
+        /// taken from them, and totalRecords is the number of those users.
         /// </summary>
         public override MembershipUserCollection GetAllUsers(int pageIndex, int pageSize, out int totalRecords)
         {
@@ -81,8 +82,6 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
                 var tenantId = ClientConfigurationHandler.GetTenantId();
                 var result = ClientAuthService.GetAllActiveUsers(tenantId);
 
-                totalRecords = 1;
-
                 membershipUserCollection = GetAllUsers(result, tenantId);
 
                 // Only a non-null collection is cached, so a null result leads to a fresh fetch on
@@ -93,9 +92,15 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
                 }
             }
 
-            totalRecords = 1;
+            totalRecords = membershipUserCollection.Count;
 
-            return membershipUserCollection;
+            var page = new MembershipUserCollection();
+            foreach (var user in membershipUserCollection.Cast<MembershipUser>().Skip(pageIndex * pageSize).Take(pageSize))
+            {
+                page.Add(user);
+            }
+
+            return page;
         }
 
         public override MembershipUser GetUser(object providerUserKey, bool userIsOnline)
