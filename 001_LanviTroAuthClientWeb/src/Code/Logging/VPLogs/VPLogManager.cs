@@ -32,7 +32,7 @@ namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs
             // The lock keeps two threads from both missing the cache and adding duplicate entries
             // for one key.
             lock (Locker) {
-                var foundItem = LoggerHandlerList.FirstOrDefault(x => x.Name == name);
+                var foundItem = LoggerHandlerList.FirstOrDefault(x => x.Repository == null && x.Name == name);
                 if (foundItem == null) {
                     foundItem = new VPLogHandlerItem() { Name = name, Logger = new VPLogger(name) };
                     LoggerHandlerList.Add(foundItem);
@@ -47,7 +47,7 @@ namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs
                 return new VPNullLogger();
             }
             lock (Locker) {
-                var foundItem = LoggerHandlerList.FirstOrDefault(x => x.Type == type);
+                var foundItem = LoggerHandlerList.FirstOrDefault(x => x.Repository == null && x.Assembly == null && x.Type == type);
                 if (foundItem == null) {
                     foundItem = new VPLogHandlerItem() { Type = type, Logger = new VPLogger(type) };
                     LoggerHandlerList.Add(foundItem);

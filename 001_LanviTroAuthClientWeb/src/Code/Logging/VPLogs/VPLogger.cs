@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using PelveTix.Auth.Client.Models.Logging;
 using LanviTro.Auth.Client.Web.Code.Logging.VPLogs.Models;
 
@@ -333,7 +334,7 @@ namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs
                 }
 
                 // Counts entries that were handled, whether or not they went to log4net.
-                _logCount++;
+                Interlocked.Increment(ref _logCount);
             }
             catch (Exception ex) {
                 _logger.Warn("Unexpected error in VPLogger!", ex);

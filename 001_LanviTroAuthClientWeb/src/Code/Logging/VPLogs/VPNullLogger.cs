@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using LanviTro.Auth.Client.Web.Code.Logging.VPLogs.Models;
 
 // ReSharper disable once CheckNamespace
@@ -133,7 +134,7 @@ namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs
 
 
         private void Log() {
-            _logCount++;
+            Interlocked.Increment(ref _logCount);
         }
     }
 }

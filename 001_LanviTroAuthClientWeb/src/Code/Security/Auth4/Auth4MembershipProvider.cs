@@ -351,10 +351,9 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
                 if (activityConfig == null) continue;
 
                 // The immutable activity types are keyed without the claim type prefix, so the
-                // prefix is removed before the lookup. For example, with prefix "p_", "p_edit" is
-                // looked up as "edit". Replace removes every occurrence of the prefix, not just a
-                // leading one.
-                var activityClaimValue = roleClaim.Value.Replace(claimTypePrefix, "");
+                // leading prefix is removed before the lookup. For example, with prefix "p_",
+                // "p_edit" is looked up as "edit".
+                var activityClaimValue = roleClaim.Value.StartsWith(claimTypePrefix, StringComparison.Ordinal) ? roleClaim.Value.Substring(claimTypePrefix.Length) : roleClaim.Value;
                 var activityType = immutableActivities.FirstOrDefault(x => x.ClaimValue == activityClaimValue);
 
                 if (activityType == null)
