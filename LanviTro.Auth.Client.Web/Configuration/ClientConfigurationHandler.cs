@@ -586,7 +586,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
                     // Only "true", in any letter case, counts as true. Values such as "1" or "yes"
                     // give false. Unlike the string settings, the result is cached even when the
                     // key is missing.
-                    _userCachedEnabled = userCachedEnabled.ToLower() == "true" ? true : false;
+                    _userCachedEnabled = userCachedEnabled.ToLower() == "true";
                 }
                 else
                 {
@@ -651,7 +651,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
                 if (userCacheDebugLogEnabled != null)
                 {
                     // Same parsing rule as GetUserCacheEnabled.
-                    _userCacheDebugLogEnabled = userCacheDebugLogEnabled.ToLower() == "true" ? true : false;
+                    _userCacheDebugLogEnabled = userCacheDebugLogEnabled.ToLower() == "true";
                 }
                 else
                 {
@@ -993,7 +993,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
                 var reportSystemInfoSettingsValid = GetSetting(SettingsKey_ReportSystemInfoSettingsValid);
                 if (reportSystemInfoSettingsValid != null)
                 {
-                    _reportSystemInfoSettingsValid = reportSystemInfoSettingsValid.ToLower() == "true" ? true : false;
+                    _reportSystemInfoSettingsValid = reportSystemInfoSettingsValid.ToLower() == "true";
                 }
                 else
                 {
@@ -1183,41 +1183,41 @@ namespace LanviTro.Auth.Client.Web.Configuration
             // Appended to each error message. For example: "ReportSystemInfoDomain in .config is
             // empty/missing!, . Please check the ReportSystemInfoSettings since Valid settings is
             // set to 'true'!".
-            var eof = ". Please check the ReportSystemInfoSettings since Valid settings is set to 'true'!";
+            var extraMessage = ". Please check the ReportSystemInfoSettings since Valid settings is set to 'true'!";
 
             // Core url
             var coreUrl = ClientConfigurationHandler.GetReportSystemInfoDomain();
             if (String.IsNullOrEmpty(coreUrl))
             {
                 // Each Create...Error throws, so only the first missing setting is reported.
-                CreateMissingSettingError(SettingsKey_ReportSystemInfoDomain, eof);
+                CreateMissingSettingError(SettingsKey_ReportSystemInfoDomain, extraMessage);
             }
 
             // Client name
             var clientName = ClientConfigurationHandler.GetReportSystemInfoClientName();
             if (String.IsNullOrEmpty(clientName))
             {
-                CreateMissingSettingError(SettingsKey_ReportSystemInfoClientName, eof);
+                CreateMissingSettingError(SettingsKey_ReportSystemInfoClientName, extraMessage);
             }
 
             // Client security key
             var clientSecurityKey = ClientConfigurationHandler.GetReportSystemInfoClientSecurityKey();
             if (String.IsNullOrEmpty(clientSecurityKey))
             {
-                CreateMissingSettingError(SettingsKey_ReportSystemInfoClientSecurityKey, eof);
+                CreateMissingSettingError(SettingsKey_ReportSystemInfoClientSecurityKey, extraMessage);
             }
 
             // User api key
             var userApiKey = ClientConfigurationHandler.GetReportSystemInfoUserApiKey();
             if (String.IsNullOrEmpty(userApiKey))
             {
-                CreateMissingSettingError(SettingsKey_ReportSystemInfoUserApiKey, eof);
+                CreateMissingSettingError(SettingsKey_ReportSystemInfoUserApiKey, extraMessage);
             }
 
             // Encryption key
             if (String.IsNullOrEmpty(ClientConfigurationHandler.GetReportSystemInfoEncryptionKey()))
             {
-                CreateMissingSettingError(SettingsKey_ReportSystemInfoEncryptionKey, eof);
+                CreateMissingSettingError(SettingsKey_ReportSystemInfoEncryptionKey, extraMessage);
             }
 
             // Report system info interval in seconds
@@ -1225,7 +1225,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
             var reportSystemInfoIntervalInSecondsInt = 0;
             if (!Int32.TryParse(reportSystemInfoIntervalInSeconds, out reportSystemInfoIntervalInSecondsInt))
             {
-                CreateNotNumberSettingError(SettingsKey_ReportSystemInfoInterval, eof);
+                CreateNotNumberSettingError(SettingsKey_ReportSystemInfoInterval, extraMessage);
             }
         }
 
@@ -1239,7 +1239,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
                 var maintenanceSettingsValid = GetSetting(SettingsKey_MaintenanceSettingsValid);
                 if (maintenanceSettingsValid != null)
                 {
-                    _maintenanceSettingsValid = maintenanceSettingsValid.ToLower() == "true" ? true : false;
+                    _maintenanceSettingsValid = maintenanceSettingsValid.ToLower() == "true";
                 }
                 else
                 {
@@ -1336,27 +1336,27 @@ namespace LanviTro.Auth.Client.Web.Configuration
         /// </summary>
         private static void ValidateMaintenanceSettingsWhenValid()
         {
-            var eof = ". Please check the MaintenanceSettings since Valid settings is set to 'true'!";
+            var extraMessage = ". Please check the MaintenanceSettings since Valid settings is set to 'true'!";
 
             // Core url
             var coreUrl = ClientConfigurationHandler.GetMaintenanceDomain();
             if (String.IsNullOrEmpty(coreUrl))
             {
-                CreateMissingSettingError(SettingsKey_MaintenanceDomain, eof);
+                CreateMissingSettingError(SettingsKey_MaintenanceDomain, extraMessage);
             }
 
             // Client name
             var clientName = ClientConfigurationHandler.GetMaintenanceClientName();
             if (String.IsNullOrEmpty(clientName))
             {
-                CreateMissingSettingError(SettingsKey_MaintenanceClientName, eof);
+                CreateMissingSettingError(SettingsKey_MaintenanceClientName, extraMessage);
             }
 
             // Client security key
             var clientSecurityKey = ClientConfigurationHandler.GetMaintenanceClientSecurityKey();
             if (String.IsNullOrEmpty(clientSecurityKey))
             {
-                CreateMissingSettingError(SettingsKey_MaintenanceClientSecurityKey, eof);
+                CreateMissingSettingError(SettingsKey_MaintenanceClientSecurityKey, extraMessage);
             }
         }
 
@@ -1640,12 +1640,12 @@ namespace LanviTro.Auth.Client.Web.Configuration
             {
                 var loggingTimeoutSeconds = GetSetting(SettingsKey_LoggingTimeoutSeconds);
 
-                var millisecondsInt = 0;
+                var loggingTimeoutSecondsInt = 0;
                 // Unlike the other integer settings, a missing or invalid value stays null instead
                 // of 0, so callers must handle null.
-                if (Int32.TryParse(loggingTimeoutSeconds, out millisecondsInt))
+                if (Int32.TryParse(loggingTimeoutSeconds, out loggingTimeoutSecondsInt))
                 {
-                    _loggingTimeoutSeconds = millisecondsInt;
+                    _loggingTimeoutSeconds = loggingTimeoutSecondsInt;
                 }
 
             }
@@ -1773,7 +1773,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
                 var healthSettingsValid = GetSetting(SettingsKey_HealthSettingsValid);
                 if (healthSettingsValid != null)
                 {
-                    _healthSettingsValid = healthSettingsValid.ToLower() == "true" ? true : false;
+                    _healthSettingsValid = healthSettingsValid.ToLower() == "true";
                 }
                 else
                 {
@@ -1870,27 +1870,27 @@ namespace LanviTro.Auth.Client.Web.Configuration
         /// </summary>
         private static void ValidateHealthSettingsWhenValid()
         {
-            var eof = ". Please check the HealthSettings since Valid settings is set to 'true'!";
+            var extraMessage = ". Please check the HealthSettings since Valid settings is set to 'true'!";
 
             // Core url
             var coreUrl = ClientConfigurationHandler.GetHealthDomain();
             if (String.IsNullOrEmpty(coreUrl))
             {
-                CreateMissingSettingError(SettingsKey_HealthDomain, eof);
+                CreateMissingSettingError(SettingsKey_HealthDomain, extraMessage);
             }
 
             // Client name
             var clientName = ClientConfigurationHandler.GetHealthClientName();
             if (String.IsNullOrEmpty(clientName))
             {
-                CreateMissingSettingError(SettingsKey_HealthClientName, eof);
+                CreateMissingSettingError(SettingsKey_HealthClientName, extraMessage);
             }
 
             // Client security key
             var clientSecurityKey = ClientConfigurationHandler.GetHealthClientSecurityKey();
             if (String.IsNullOrEmpty(clientSecurityKey))
             {
-                CreateMissingSettingError(SettingsKey_HealthClientSecurityKey, eof);
+                CreateMissingSettingError(SettingsKey_HealthClientSecurityKey, extraMessage);
             }
         }
 
@@ -1904,7 +1904,7 @@ namespace LanviTro.Auth.Client.Web.Configuration
                 var newsSettingsValid = GetSetting(SettingsKey_NewsSettingsValid);
                 if (newsSettingsValid != null)
                 {
-                    _newsSettingsValid = newsSettingsValid.ToLower() == "true" ? true : false;
+                    _newsSettingsValid = newsSettingsValid.ToLower() == "true";
                 }
                 else
                 {
@@ -2034,13 +2034,13 @@ namespace LanviTro.Auth.Client.Web.Configuration
         /// </summary>
         private static void ValidateNewsSettingsWhenValid()
         {
-            var eof = ". Please check the NewsSettings since Valid settings is set to 'true'!";
+            var extraMessage = ". Please check the NewsSettings since Valid settings is set to 'true'!";
 
             // Core url
             var coreUrl = ClientConfigurationHandler.GetNewsDomain();
             if (String.IsNullOrEmpty(coreUrl))
             {
-                CreateMissingSettingError(SettingsKey_NewsDomain, eof);
+                CreateMissingSettingError(SettingsKey_NewsDomain, extraMessage);
             }
         }
         #endregion

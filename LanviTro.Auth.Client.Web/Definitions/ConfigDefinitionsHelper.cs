@@ -44,7 +44,7 @@ namespace LanviTro.Auth.Client.Web.Definitions
         public static string GetClaimTypePrefix(string moduleName)
         {
             // For example "Sales" becomes "sales_".
-            var prefix = moduleName.ToString().ToLower() + "_";
+            var prefix = moduleName.ToLower() + "_";
 
             return prefix;
         }
@@ -59,11 +59,11 @@ namespace LanviTro.Auth.Client.Web.Definitions
         {
             foreach (var activityRoleConfig in activityRoleConfigs)
             {
-                var mActive = activeActivities.FirstOrDefault(x => x.ActivityId.EndsWith(activityRoleConfig.ActivityId));
+                var matchedActivity = activeActivities.FirstOrDefault(x => x.ActivityId.EndsWith(activityRoleConfig.ActivityId));
 
-                if (mActive != null)
+                if (matchedActivity != null)
                 {
-                    activityRoleConfig.ActivityId = mActive.ActivityId;
+                    activityRoleConfig.ActivityId = matchedActivity.ActivityId;
                 }
                 else
                 {
@@ -74,11 +74,11 @@ namespace LanviTro.Auth.Client.Web.Definitions
 
                 foreach (var roleId in activityRoleConfig.RoleIds)
                 {
-                    var mRole = activeRoles.FirstOrDefault(x => x.RoleId.EndsWith(roleId));
+                    var matchedRole = activeRoles.FirstOrDefault(x => x.RoleId.EndsWith(roleId));
 
-                    if (mRole != null)
+                    if (matchedRole != null)
                     {
-                        newRoleIds.Add(mRole.RoleId);
+                        newRoleIds.Add(matchedRole.RoleId);
                     }
                     else
                     {
