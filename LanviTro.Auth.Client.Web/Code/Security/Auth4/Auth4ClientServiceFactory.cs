@@ -248,7 +248,7 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
         }
         public static InMemoryClientAuthService CreateInMemoryClientAuthService()
         {
-            var tmp = new InMemoryClientAuthService(ClientConfigurationHandler.GetInMemoryThreadSleepTime(), AuthContractThreading);
+            var inMemoryClientAuthService = new InMemoryClientAuthService(ClientConfigurationHandler.GetInMemoryThreadSleepTime(), AuthContractThreading);
 
             var testData = ClientConfigurationHandler.GetTestDataParams();
             if (testData == null)
@@ -260,13 +260,13 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
             }
             
 
-            tmp.Applications.Add(testData.Application);
-            tmp.Users.AddRange(testData.Users);
-            tmp.Groups.AddRange(testData.Groups);
-            tmp.Companies.AddRange(testData.Companies);
-            tmp.Tenants.AddRange(testData.Tenants);
+            inMemoryClientAuthService.Applications.Add(testData.Application);
+            inMemoryClientAuthService.Users.AddRange(testData.Users);
+            inMemoryClientAuthService.Groups.AddRange(testData.Groups);
+            inMemoryClientAuthService.Companies.AddRange(testData.Companies);
+            inMemoryClientAuthService.Tenants.AddRange(testData.Tenants);
 
-            return tmp;
+            return inMemoryClientAuthService;
         }
         public static RestClientReportInfoService CreateRestClientReportInfoService()
         {
@@ -363,14 +363,12 @@ namespace LanviTro.Auth.Client.Web.Code.Security.Auth4
         public static IHeartbeatClient CreateHeartbeatClient()
         {
             var type = ClientConfigurationHandler.GetClientCommunicationType();
-            var logger = AuthContractLogger;
             switch (type)
             {
                 case ClientCommunicationType.Rest:
                 case ClientCommunicationType.GraphQL:
                     if (_heartbeatClient == null)
                     {
-                        var loggingUrl = ClientConfigurationHandler.GetLoggingEndPointUrl();
                         _heartbeatClient = new HeartbeatRestClient();
                     }
                     return _heartbeatClient;
