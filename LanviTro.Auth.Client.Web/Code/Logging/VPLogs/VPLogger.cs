@@ -14,8 +14,7 @@ namespace LanviTro.Auth.Client.Web.Code.Logging.VPLogs
     {
         private readonly log4net.ILog _logger;
         /// <summary>
-        /// Static, so the count is shared by every VPLogger instance rather than kept per logger;
-        /// it is incremented without a lock.
+        /// Static, so the count is shared by every VPLogger instance rather than kept per logger.
         /// </summary>
         private static int _logCount = 0;
 
